@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace ScreenRecorder.FFmpeg {
 
 	/// <summary>
-	/// Runs one FFmpeg process, parses its output lines and tracks status from Unknown through
+	/// Runs one FFmpeg process, parses its output lines and tracks status from Unstarted through
 	/// Preparing and Running to Complated or Failed.
 	/// </summary>
 	public abstract class FFmpegTaskController : NotifyPropertyChanged, IFFmpegTaskController {
@@ -230,7 +230,7 @@ namespace ScreenRecorder.FFmpeg {
 
 		private void SetPreparing() {
 			// Preparing may only start from an idle or finished state.
-			if (Status != FFmpegTaskStatus.Unknown && Status != FFmpegTaskStatus.Complated && Status != FFmpegTaskStatus.Failed) {
+			if (Status != FFmpegTaskStatus.Unstarted && Status != FFmpegTaskStatus.Complated && Status != FFmpegTaskStatus.Failed) {
 				throw new InvalidOperationException("Invalid ffmpeg task status");
 			}
 

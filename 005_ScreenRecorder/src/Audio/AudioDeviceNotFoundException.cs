@@ -1,0 +1,11 @@
+using System;
+
+namespace ScreenRecorder.Audio
+{
+    public class AudioDeviceNotFoundException : Exception
+    {
+        public AudioDeviceNotFoundException() : base("Audio device not found.")
+        {
+        }
+    }
+}

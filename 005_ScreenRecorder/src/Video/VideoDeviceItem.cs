@@ -1,0 +1,8 @@
+namespace ScreenRecorder.Video
+{
+    public class VideoDeviceItem
+    {
+        public string ID { get; set; }
+        public string FriendlyName { get; set; }
+    }
+}
