@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using EasyPay.JsonModel;
 using EasyPay.Tool;
+using DradaVio.Utils;
 using NetPower.Common.Enums;   
 
 namespace EasyPay

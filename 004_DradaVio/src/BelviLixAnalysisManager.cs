@@ -1,5 +1,6 @@
 using DradaVio.MsgModels;
 using DradaVio.Utils;
+using NetPower.Common.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

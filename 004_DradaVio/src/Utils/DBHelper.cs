@@ -68,6 +68,32 @@ namespace DradaVio.Utils
             }
         }
 
+        /// <summary>
+        /// The first call stores a new GUID; later calls return it, so it stays fixed across runs.
+        /// </summary>
+        public static string GetUserId(string _dbFolder)
+        {
+            CheckFolder(_dbFolder);
+            lock (DBLocker)
+            {
+                using (LiteDatabase db = new LiteDatabase(savePath + "/" + _dbFolder + "/MyData.db"))
+                {
+                    var cl = db.GetCollection<Config>("Config");
+                    var data = cl.FindOne(v => v.Name == "UserId");
+                    if (data == null)
+                    {
+                        data = new Config()
+                        {
+                            Name = "UserId",
+                            Value = Guid.NewGuid().ToString("N")
+                        };
+                        cl.Insert(data);
+                    }
+                    return data.Value;
+                }
+            }
+        }
+
         public static void SetUploadFailString(string msg, string _dbFolder)
         {
             CheckFolder(_dbFolder);
@@ -117,7 +143,7 @@ namespace DradaVio.Utils
             CheckFolder(_dbFolder);
             lock (DBLocker)
             {
-                using (LiteDatabase db = new LiteDatabase(savePath + @"\" + _dbFolder + @"\MyData.db"))
+                using (LiteDatabase db = new LiteDatabase(savePath + "/" + _dbFolder + "/MyData.db"))
                 {
                     var collection = db.GetCollection<IncreaseNo>("IncreaseNo");
                     var model = collection.FindOne(v => v.Name == name);
