@@ -180,7 +180,7 @@ namespace Screenshots.WPF.View
             }
             HotkeyInformationUpdate();
             MainWindow.Instance.ShortcutKey.Text = (string)new HotkeyParameterConverter().Convert(HotkeyString, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
-            TorlaVex.AnalysisReport.AnalysisReportHelper.Report_ChangeHotkeyString(MainWindow.Instance.ShortcutKey.Text);
+            NetPower.AnalysisReport.AnalysisReportHelper.Report_ChangeHotkeyString(MainWindow.Instance.ShortcutKey.Text);
         }
 
         #endregion
