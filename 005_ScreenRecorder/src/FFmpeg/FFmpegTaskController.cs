@@ -69,6 +69,7 @@ namespace ScreenRecorder.FFmpeg {
 
 		private readonly TaskCompletionSource<bool> r_taskCompletionSource = new TaskCompletionSource<bool>();
 		private readonly List<string> r_output = new List<string>();
+		private readonly CountdownEvent r_outputClosed = new CountdownEvent(2);
 
 		public FFmpegTaskController(FFmpegSettings settings) {
 			this.Settings = settings;
@@ -170,6 +171,8 @@ namespace ScreenRecorder.FFmpeg {
 				// Exit code 0 counts as completion, as does an exit after Process was cleared. Any
 				// other code fails with the captured output as the message.
 				Process.Exited += (s, e) => {
+					// Exited can come before the last output lines; they are handled first.
+					r_outputClosed.Wait(5000);
 					if (Process == null) {
 						SetComplated();
 					} else if (Process.ExitCode == 0) {
@@ -196,6 +199,9 @@ namespace ScreenRecorder.FFmpeg {
 			// Serialises the stdout and stderr callbacks so handlers see one line at a time.
 			lock (this) {
 				Write(e.Data);
+			}
+			if (e.Data == null) {
+				r_outputClosed.Signal();
 			}
 		}
 
