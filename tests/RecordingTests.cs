@@ -102,6 +102,26 @@ namespace ScreenRecorder.Tests
             Assert.Equal(Capture(ProviderFactory.CreateGdiImageCaptureProvider(away, false)), Capture(ProviderFactory.CreateGdiImageCaptureProvider(away, true)));
         }
 
+        [Fact]
+        public void WriterTakesAudioFromASecondPipeOnlyWithFormatAndCodec()
+        {
+            var writer = new FFmpeg.FFmpegVideoWriter
+            {
+                OutputFilePath = "out.mp4", Width = 320, Height = 240, FrameRate = 24,
+                ImageFormat = new Rgb32ImageFormat(), VideoCodec = new Video.H264VideoCodec(),
+                WaveFormat = new Audio.WaveFormat(48000, 16, 2),
+            };
+            Assert.DoesNotContain("audio", writer.GetArgs("video", "audio"));
+            Assert.Equal(0, writer.AudioBytesPerFrame);
+
+            writer.AudioCodec = new Audio.AacAudioCodec();
+            var args = writer.GetArgs("video", "audio");
+            Assert.StartsWith("-f rawvideo -pix_fmt rgb32 -video_size 320x240 -framerate 24 -i \"\\\\.\\pipe\\video\" -f s16le -ar 48000 -ac 2 -i \"\\\\.\\pipe\\audio\" -vcodec libx264", args);
+            Assert.Contains("-acodec aac", args);
+            Assert.DoesNotContain(" -s ", args);
+            Assert.Equal(8000, writer.AudioBytesPerFrame);
+        }
+
         static byte[] Capture(IImageCaptureProvider provider)
         {
             var capture = provider.GetImageCapture();
