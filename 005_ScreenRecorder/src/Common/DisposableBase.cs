@@ -10,8 +10,6 @@ namespace ScreenRecorder.Common
     {
         private bool _disposed;
 
-        public bool IsDisposed => _disposed;
-
         protected abstract void Dispose(bool disposing);
 
         protected void CheckDisposed()
