@@ -26,6 +26,7 @@ namespace ScreenRecorder.Tests
             Assert.InRange(TestEnv.Duration(cutter.OutputFilePath), 2.3, 2.7);
             Assert.NotEmpty(progress);
             Assert.Equal(progress[progress.Count - 1].Total, progress[progress.Count - 1].Current);
+            Assert.All(progress, p => Assert.Equal(TimeSpan.FromSeconds(2.5), p.Total));
         }
 
         [Fact]

@@ -48,6 +48,18 @@ namespace ScreenRecorder.Tests
         }
 
         [Fact]
+        public async Task OddSizedRegionRecordsAtTheEvenSizeBelow()
+        {
+            var recorder = Create("odd-region", ProviderFactory.CreateFixRegionProvider(new Rectangle(10, 10, 321, 241)), new RecordingSettings());
+            await recorder.StartAsync();
+            await Task.Delay(1000);
+            await recorder.StopAsync();
+
+            Assert.Equal(RecordStatus.Ended, recorder.Status);
+            Assert.Equal("320\n240", TestEnv.Probe(Path.Combine(_dir, "odd-region.mp4"), "stream=width,height"));
+        }
+
+        [Fact]
         public async Task PauseLeavesItsSpanOutAndStatusesComeInOrder()
         {
             var recorder = Create("paused", ProviderFactory.CreateFixRegionProvider(new Rectangle(0, 0, 320, 240)), new RecordingSettings());
@@ -116,10 +128,43 @@ namespace ScreenRecorder.Tests
 
             writer.AudioCodec = new Audio.AacAudioCodec();
             var args = writer.GetArgs("video", "audio");
-            Assert.StartsWith("-f rawvideo -pix_fmt rgb32 -video_size 320x240 -framerate 24 -i \"\\\\.\\pipe\\video\" -f s16le -ar 48000 -ac 2 -i \"\\\\.\\pipe\\audio\" -vcodec libx264", args);
+            Assert.StartsWith("-f rawvideo -pix_fmt rgb32 -video_size 320x240 -framerate 24 -probesize 32 -analyzeduration 0 -i \"\\\\.\\pipe\\video\" -f s16le -ar 48000 -ac 2 -thread_queue_size 1024 -probesize 32 -analyzeduration 0 -i \"\\\\.\\pipe\\audio\" -vcodec libx264", args);
             Assert.Contains("-acodec aac", args);
             Assert.DoesNotContain(" -s ", args);
             Assert.Equal(8000, writer.AudioBytesPerFrame);
+        }
+
+        [Fact]
+        public async Task WriterWithAudioRecordsBothStreams()
+        {
+            var writer = new FFmpeg.FFmpegVideoWriter
+            {
+                OutputFilePath = Path.Combine(_dir, "audio.mp4"), Width = 320, Height = 240, FrameRate = 24,
+                ImageFormat = new Rgb32ImageFormat(), VideoCodec = new Video.H264VideoCodec(),
+                WaveFormat = new Audio.WaveFormat(48000, 16, 2), AudioCodec = new Audio.AacAudioCodec(),
+            };
+            var open = writer.OpenAsync();
+            Assert.Same(open, await Task.WhenAny(open, Task.Delay(15000)));
+            await open;
+            var frame = new byte[writer.VideoFrameBytes];
+            var audio = new byte[writer.AudioBytesPerFrame];
+            for (var n = 0; n < 48; n++)
+            {
+                for (var i = 0; i < audio.Length / 4; i++)
+                {
+                    var sample = (short)(8000 * Math.Sin(2 * Math.PI * 440 * (n * audio.Length / 4 + i) / 48000.0));
+                    audio[4 * i] = audio[4 * i + 2] = (byte)sample;
+                    audio[4 * i + 1] = audio[4 * i + 3] = (byte)(sample >> 8);
+                }
+                await writer.WriteVideoAsync(frame, 0, frame.Length);
+                await writer.WriteAudioAsync(audio, 0, audio.Length);
+            }
+            await writer.CloseAsync();
+
+            var video = double.Parse(TestEnv.Probe(writer.OutputFilePath, "stream=duration"), System.Globalization.CultureInfo.InvariantCulture);
+            var sound = double.Parse(TestEnv.Probe(writer.OutputFilePath, "stream=duration", "a:0"), System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange(video, 1.9, 2.1);
+            Assert.InRange(sound, 1.9, 2.1);
         }
 
         static byte[] Capture(IImageCaptureProvider provider)

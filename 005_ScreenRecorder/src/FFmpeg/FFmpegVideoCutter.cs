@@ -21,11 +21,11 @@ namespace ScreenRecorder.FFmpeg {
 				return;
 			}
 			
-			// The total is set once, when FFmpeg first reports the input duration: the input
-			// duration minus the summed clip lengths. E.g. 60 s with clips of 10 s and 5 s gives
-			// 45 s.
+			// The total is set once, when FFmpeg first reports the input duration: the summed clip
+			// lengths, which FFmpeg's output time runs up to. E.g. 60 s with clips of 10 s and 5 s
+			// gives 15 s.
 			if (_duration == TimeSpan.Zero && _ffmpegTask.Duration > TimeSpan.Zero) {
-			    this._duration = _ffmpegTask.Duration - TimeSpan.FromMilliseconds(Clips.Sum(p => p.End.TotalMilliseconds - p.Start.TotalMilliseconds));
+			    this._duration = TimeSpan.FromMilliseconds(Clips.Sum(p => p.End.TotalMilliseconds - p.Start.TotalMilliseconds));
 			}
 
 			// No progress is reported until a positive total is known.

@@ -42,7 +42,13 @@ namespace ScreenRecorder.FFmpeg
         private Task _ffmpegTask;
         private NamedPipeServerStream _videoPipe;
         private NamedPipeServerStream _audioPipe;
+        private Task _audioConnection;
 
+        /// <summary>
+        /// Each pipe input is probed from its first bytes only. Until the encoder's first packet
+        /// FFmpeg reads video ahead of audio, so the audio input queues enough packets that its
+        /// writes never wait on the video.
+        /// </summary>
         public string GetArgs(string videoPipeName, string audioPipeName)
         {
             var builder = new FFmpegArgsBuilder();
@@ -50,14 +56,19 @@ namespace ScreenRecorder.FFmpeg
                 .SetFormat("rawvideo")
                 .AddArg("pix_fmt", ImageFormat.PixelFormat)
                 .AddArg("video_size", $"{Width}x{Height}")
-                .AddArg("framerate", FrameRate.ToString());
+                .AddArg("framerate", FrameRate.ToString())
+                .AddArg("probesize", "32")
+                .AddArg("analyzeduration", "0");
             if (HasAudio)
             {
                 var sampleFormat = WaveFormat.Encoding == WaveFormatEncoding.Float ? "f" : "s";
                 builder.AddInputPipe(audioPipeName)
                     .SetFormat($"{sampleFormat}{WaveFormat.BitsPerSample}le")
                     .AddArg("ar", WaveFormat.SampleRate.ToString())
-                    .AddArg("ac", WaveFormat.Channels.ToString());
+                    .AddArg("ac", WaveFormat.Channels.ToString())
+                    .AddArg("thread_queue_size", "1024")
+                    .AddArg("probesize", "32")
+                    .AddArg("analyzeduration", "0");
             }
 
             var output = builder.AddOutputFile(OutputFilePath);
@@ -86,25 +97,27 @@ namespace ScreenRecorder.FFmpeg
             {
                 // The pipes exist before FFmpeg starts, so FFmpeg can open them as its inputs.
                 _videoPipe = new NamedPipeServerStream(videoPipeName, PipeDirection.Out, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, VideoFrameBytes);
-                var connections = _videoPipe.WaitForConnectionAsync();
+                var connection = _videoPipe.WaitForConnectionAsync();
                 if (HasAudio)
                 {
+                    // FFmpeg opens its inputs in turn: the audio pipe only after it has read the
+                    // first video frame, so the first audio write waits for it.
                     _audioPipe = new NamedPipeServerStream(audioPipeName, PipeDirection.Out, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, AudioBytesPerFrame);
-                    connections = Task.WhenAll(connections, _audioPipe.WaitForConnectionAsync());
+                    _audioConnection = _audioPipe.WaitForConnectionAsync();
                 }
 
                 _ffmpegTaskController = FFmpegService.CreateFFmpegPipeTask();
                 _ffmpegTaskController.EnabledOutputLogging = true;
                 _ffmpegTask = _ffmpegTaskController.StartAsync(GetArgs(videoPipeName, audioPipeName));
 
-                // FFmpeg ending before it has opened the pipes is a failure to open.
-                await Task.WhenAny(connections, _ffmpegTask);
-                if (!connections.IsCompleted)
+                // FFmpeg ending before it has opened the video pipe is a failure to open.
+                await Task.WhenAny(connection, _ffmpegTask);
+                if (!connection.IsCompleted)
                 {
                     await _ffmpegTask;
                     throw new FFmpegException(0, _ffmpegTaskController.Output);
                 }
-                await connections;
+                await connection;
                 IsConnected = true;
             }
             catch (Exception ex)
@@ -120,9 +133,10 @@ namespace ScreenRecorder.FFmpeg
             return WriteAsync(_videoPipe, buffer, offset, length);
         }
 
-        public Task WriteAudioAsync(byte[] buffer, int offset, int length)
+        public async Task WriteAudioAsync(byte[] buffer, int offset, int length)
         {
-            return WriteAsync(_audioPipe, buffer, offset, length);
+            await Task.WhenAny(_audioConnection, _ffmpegTask);
+            await WriteAsync(_audioPipe, buffer, offset, length);
         }
 
         private async Task WriteAsync(NamedPipeServerStream pipe, byte[] buffer, int offset, int length)
@@ -172,6 +186,7 @@ namespace ScreenRecorder.FFmpeg
             _ffmpegTaskController?.Stop();
             _videoPipe = null;
             _audioPipe = null;
+            _audioConnection = null;
             _ffmpegTaskController = null;
             _ffmpegTask = null;
         }

@@ -6,7 +6,8 @@ namespace ScreenRecorder.Sys
     using ScreenRecorder.Common;
 
     /// <summary>
-    /// A fixed rectangle of the desktop, in screen coordinates.
+    /// A fixed rectangle of the desktop, in screen coordinates. Its size is made even, as some
+    /// encoders need even dimensions.
     /// </summary>
     public class FixRegion : IRegion
     {
@@ -14,7 +15,7 @@ namespace ScreenRecorder.Sys
 
         public FixRegion(Rectangle bounds)
         {
-            r_bounds = bounds;
+            r_bounds = new Rectangle(bounds.Location, bounds.Size.Even());
         }
 
         public Rectangle GetBounds()

@@ -72,9 +72,10 @@ public class VideoRecorder : IVideoRecorder
 
         try
         {
-            // Capture starts first, so the first frame written is already a captured one.
+            // Capture starts first, so the first frame written is already a captured one. Audio
+            // starts with the frame timer: what it captured while the writer opened would stay
+            // ahead of the video for the whole recording.
             r_videoFrameCapture.Start();
-            r_audioCapture?.Start();
             if (r_videoWriter != null)
             {
                 await r_videoWriter.OpenAsync();
@@ -82,6 +83,7 @@ public class VideoRecorder : IVideoRecorder
                 _audioBuffer = new byte[r_videoWriter.AudioBytesPerFrame];
             }
 
+            r_audioCapture?.Start();
             r_frameTimer.Start();
             SetStatus(RecordStatus.Recording);
         }
