@@ -86,6 +86,27 @@ namespace ScreenRecorder.Tests
         }
 
         [Fact]
+        public async Task ResumingRightAfterPauseKeepsRecording()
+        {
+            var recorder = Create("resumed", ProviderFactory.CreateFixRegionProvider(new Rectangle(0, 0, 320, 240)), new RecordingSettings());
+            await recorder.StartAsync();
+            await Task.Delay(1000);
+            recorder.Pause();
+            recorder.Resume();
+            await Task.Delay(1000);
+            await recorder.StopAsync();
+
+            Assert.InRange(recorder.Time.TotalSeconds, 1.6, 2.4);
+        }
+
+        [Fact]
+        public void TimerWaitReturnsWhenTheDelayIsRefused()
+        {
+            using var timer = new HighPrecisionTimer();
+            Assert.True(Task.Run(() => timer.Wait(0)).Wait(2000));
+        }
+
+        [Fact]
         public async Task WriterFailureEndsInError()
         {
             // libx264 refuses an odd width.

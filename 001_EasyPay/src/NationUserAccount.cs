@@ -104,6 +104,10 @@ namespace EasyPay
 
             WechatLoginJsonModel lantanexWrapWechatLoginModel = restClient.Get<WechatLoginJsonModel>(restRequest).Data;
 
+            if (string.IsNullOrEmpty(lantanexWrapWechatLoginModel?.openid))
+            {
+                return false;
+            }
             UserKey = lantanexWrapWechatLoginModel.openid;
 
             return true;
@@ -204,7 +208,9 @@ namespace EasyPay
             webBrowser.Navigated += WebBrowser_Navigated;
             window.Content = webBrowser;
             webBrowser.Navigate(url);
-            return window.ShowDialog();
+            var result = window.ShowDialog();
+            webBrowser.Dispose();
+            return result;
         }
 
         /// <summary>

@@ -127,9 +127,8 @@ namespace DradaVio
                     {
                         lauchBJDate = EnvironmentHelper.GetBeijingTimeNow.Date;
                         pow = 1;
-                        // The fixed seed 23 gives the same offset, in seconds from 1 to 299, on
-                        // every run and machine.
-                        random = new Random(23).Next(1, 300);
+                        // A new offset each day, in seconds from 1 to 299, differing between clients.
+                        random = new Random().Next(1, 300);
                     }
                 }
             }

@@ -95,11 +95,11 @@ namespace DradaVio
             dic.Add("cid", this.factory.GetUserId());//用户唯一标识ID
             dic.Add("t", "event");//事件类型
             dic.Add("ec", "exception_belvilix_" + obj.GetType().Name);//事件类别
-            dic.Add("ea", obj.Message);//事件名称
-            dic.Add("el", obj.StackTrace);//事件标签
+            dic.Add("ea", HttpUtility.UrlEncode(obj.Message));//事件名称
+            dic.Add("el", HttpUtility.UrlEncode(obj.StackTrace));//事件标签
             dic.Add("ev", "100");//事件值
-            // Values other than dp are joined unencoded, so an '&' or '=' in the message or stack
-            // trace splits into extra query fields.
+            // The app name, message and stack trace are URL-encoded, so an '&' or '=' in them
+            // stays inside its field.
             var content = string.Join("&", dic.Select(v => v.Key + "=" + v.Value));
             RestClient client = new RestClient();
             RestRequest request = new RestRequest(url + "?" + content);

@@ -138,10 +138,9 @@ namespace ScreenRecorder
             try
             {
                 var imageApi = ImageApiTypeCollection.FirstOrDefault(p => p.Data.Value == ImageApiType.DXGI);
-                // GDI stays enabled, so after this the first enabled entry is DXGI only when
-                // DirectX 11 is reported, else GDI.
+                // GDI stays enabled, so DXGI is chosen when DirectX 11 is reported, else GDI.
                 imageApi.IsEnabled = Dx.DxHelper.IsDirectX11Supported();
-                SelectedImageApiTypeItem = ImageApiTypeCollection.FirstOrDefault(p => p.IsEnabled);
+                SelectedImageApiTypeItem = imageApi.IsEnabled ? imageApi : ImageApiTypeCollection.FirstOrDefault(p => p.IsEnabled);
             }
             catch { }
         }
@@ -203,15 +202,15 @@ namespace ScreenRecorder
                 // Reading the selection also copies VideoQuality into the codec settings, so a
                 // quality change takes effect at the next read.
                 var item = Get<EnabledSettingsItem<IVideoCodec>>(VideoCodecCollection.OrderByDescending(p => p.DefaultSelectSortNo).FirstOrDefault(p => p.IsEnabled));
+                if (item?.IsEnabled == false)
+                {
+                    // A stored codec that is no longer enabled gives the enabled one with the
+                    // highest pick order.
+                    item = VideoCodecCollection.OrderByDescending(p => p.DefaultSelectSortNo).FirstOrDefault(p => p.IsEnabled);
+                }
                 if (item != null)
                 {
                     item.Data.Settings.Quality = VideoQuality;
-                    if (!item.IsEnabled)
-                    {
-                        // A stored codec that is no longer enabled gives the first enabled one in
-                        // list order, not by pick order.
-                        return VideoCodecCollection.FirstOrDefault(p => p.IsEnabled);
-                    }
                 }
                 return item;
             }

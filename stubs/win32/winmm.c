@@ -28,9 +28,9 @@ int timeSetEvent(int msDelay, int msResolution, TimerProc proc, intptr_t user, i
 	int id, rc;
 	Timer *t = malloc(sizeof *t);
 	(void)msResolution; (void)eventType;
-	if (!t || !proc)
+	if (!t || !proc || msDelay < 1 || msDelay > 1000000) /* winmm's event delay range */
 		return free(t), 0;
-	*t = (Timer){ id = __sync_add_and_fetch(&next_id, 1), msDelay < 0 ? 0 : msDelay, proc, user };
+	*t = (Timer){ id = __sync_add_and_fetch(&next_id, 1), msDelay, proc, user };
 	pthread_attr_init(&attr);
 	pthread_attr_setdetachstate(&attr, PTHREAD_CREATE_DETACHED);
 	rc = pthread_create(&th, &attr, run, t);

@@ -111,8 +111,8 @@ namespace Screenshots.WPF.View
                 || e.Key == System.Windows.Input.Key.RightCtrl 
                 || e.Key == System.Windows.Input.Key.LeftShift 
                 || e.Key == System.Windows.Input.Key.RightShift) return;
-            // Null counts as capturing too: only an explicit false leaves keys to normal handling.
-            if ((IsHotKeyChanged as bool?) != false)
+            // Keys are captured only after the hotkey border is clicked; otherwise they go to normal handling.
+            if ((IsHotKeyChanged as bool?) == true)
             {
                 if (e.Key == System.Windows.Input.Key.Escape)
                 {
@@ -133,9 +133,9 @@ namespace Screenshots.WPF.View
                         || e.SystemKey == System.Windows.Input.Key.LWin
                         || e.SystemKey == System.Windows.Input.Key.RWin
                         ) return;
-                    // The pattern matches any key name starting with A–Z or ending in F plus one
-                    // or two digits, so names such as "Space" or "Tab" also pass.
-                    if (System.Text.RegularExpressions.Regex.IsMatch(e.Key.ToString(), "^[A-Z]|F[0-9]{1,2}$"))
+                    // Only a letter key A–Z or a function key F1–F24 passes; with Alt held the key
+                    // comes from SystemKey.
+                    if (System.Text.RegularExpressions.Regex.IsMatch((e.Key == System.Windows.Input.Key.System ? e.SystemKey : e.Key).ToString(), "^([A-Z]|F[0-9]{1,2})$"))
                     {
                         RegistHotKey(e);
                         IsHotKeyChanged = false;
@@ -165,7 +165,7 @@ namespace Screenshots.WPF.View
                 hotkeyParameter.Vk = (Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key);
             }
             //确保不是无效键盘输入，组合键的时候会遇到这个问题
-            if ((int)hotkeyParameter.Vk != 0 && HotkeyString != hotkeyParameter.ToString())
+            if ((int)hotkeyParameter.Vk != 0)
             {
                 HotkeyString = hotkeyParameter.ToString();
                 var result = HotKeyHandler.Instance.Regist(MainWindow.Instance, (int)e.KeyboardDevice.Modifiers, hotkeyParameter.Vk, MainWindow.Instance.Screenshot);

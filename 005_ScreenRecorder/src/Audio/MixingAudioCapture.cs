@@ -59,13 +59,14 @@ namespace ScreenRecorder.Audio
         {
             foreach (var audioDevice in r_audioDevices)
             {
-                var mmDevice = new MMDeviceEnumerator().GetDevice(audioDevice.ID);
+                MMDevice mmDevice;
+                using (var enumerator = new MMDeviceEnumerator()) mmDevice = enumerator.GetDevice(audioDevice.ID);
                 if (mmDevice == null)
                 {
                     throw new AudioDeviceNotFoundException();
                 }
 
-                IWaveIn audio = new WasapiCapture(mmDevice);
+                IWaveIn audio;
                 if (audioDevice.AudioDeviceType == AudioDeviceType.Capture)
                 {
                     audio = new WasapiCapture(mmDevice);
@@ -164,6 +165,8 @@ namespace ScreenRecorder.Audio
                 renderDevice.Dispose();
             }
             r_audios.Clear();
+            r_captureDevices.Clear();
+            r_renderDevices.Clear();
 
             _mixingWaveProvider?.TryDispose();
         }

@@ -126,7 +126,8 @@ namespace ScreenRecorder.FFmpeg {
 
 			while (!cts.IsCancellationRequested) {
 				try {
-					if (_ffmpegTaskController == null || _ffmpegTaskController.Status != FFmpegTaskStatus.Running) {
+					// FFmpeg can connect before its first output line has moved Preparing to Running.
+					if (_ffmpegTaskController == null || (_ffmpegTaskController.Status != FFmpegTaskStatus.Running && _ffmpegTaskController.Status != FFmpegTaskStatus.Preparing)) {
 						break;
 					}
 
@@ -140,6 +141,8 @@ namespace ScreenRecorder.FFmpeg {
 						}
 
 						_frameBuffer = new byte[r_imageFormat.GetLength(s.Width, s.Height)];
+						// A new buffer is filled from its start, whatever a stopped run had read.
+						_frameBufferReadPos = 0;
 					}
 
 					if (_frameBuffer != null) {
@@ -166,8 +169,11 @@ namespace ScreenRecorder.FFmpeg {
 
 			try {
 				// Leaving the loop because FFmpeg stopped also tears down the pipe and clears the
-				// frame.
-				Stop();
+				// frame. After a Stop it is left out, since that Stop did it and a later Start's
+				// run must stay.
+				if (!cts.IsCancellationRequested) {
+					Stop();
+				}
 			} catch {
 			}
 

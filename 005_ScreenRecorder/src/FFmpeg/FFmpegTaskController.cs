@@ -173,12 +173,13 @@ namespace ScreenRecorder.FFmpeg {
 				Process.Exited += (s, e) => {
 					// Exited can come before the last output lines; they are handled first.
 					r_outputClosed.Wait(5000);
-					if (Process == null) {
+					var process = Process;
+					if (process == null) {
 						SetComplated();
-					} else if (Process.ExitCode == 0) {
+					} else if (process.ExitCode == 0) {
 						SetComplated();
 					} else {
-						SetFailed(new FFmpegException(Process?.ExitCode ?? -1, Output));
+						SetFailed(new FFmpegException(process.ExitCode, Output));
 					}
 				};
 				Process.Start();
@@ -224,14 +225,15 @@ namespace ScreenRecorder.FFmpeg {
 		}
 
 		private void KillFFmpegProcess() {
-			// An exited process is only dropped, since calling Kill on it would throw.
-			if (Process == null || Process.HasExited) {
-				Process = null;
+			// An exited process is only dropped, since calling Kill on it would throw. The field is
+			// cleared before the kill, so the exit handler sees a stopped run.
+			var process = Process;
+			Process = null;
+			if (process == null || process.HasExited) {
 				return;
 			}
 
-			Process.Kill();
-			Process = null;
+			process.Kill();
 		}
 
 		private void SetPreparing() {

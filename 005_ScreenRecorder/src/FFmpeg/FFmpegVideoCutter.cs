@@ -40,8 +40,9 @@ namespace ScreenRecorder.FFmpeg {
 				await CancelAsync();
 			}
 
+			FFmepgTrimTaskController task = null;
 			try {
-				_ffmpegTask = new FFmepgTrimTaskController(FFmpegService.Settings);
+				task = _ffmpegTask = new FFmepgTrimTaskController(FFmpegService.Settings);
 				_ffmpegTask.TimeChangedCallback = (time) =>
 					TimeChangedCallback(time);
 
@@ -51,9 +52,12 @@ namespace ScreenRecorder.FFmpeg {
 				// Reports the total itself so the final progress reads complete.
 				TimeChangedCallback(_duration);
 			} finally {
-				// Cleared even on failure, so a later save or cancel sees no running task.
-				_ffmpegTask = null;
-				_duration = TimeSpan.Zero;
+				// Cleared even on failure, so a later save or cancel sees no running task; a save
+				// started meanwhile keeps its own.
+				if (_ffmpegTask == task) {
+					_ffmpegTask = null;
+					_duration = TimeSpan.Zero;
+				}
 			}
 
 		}

@@ -80,6 +80,7 @@ public class FrameTimer : IFrameTimer
 
     private CancellationTokenSource _cts;
     private bool _isRuning;
+    private Thread _thread;
 
     /// <summary>
     /// 初始化 FrameTimer 类的新实例，指定固定帧率。
@@ -190,8 +191,12 @@ public class FrameTimer : IFrameTimer
         // Reached on cancellation, on a false handler result, or on an exception.
         r_sw.Stop();
         cts.Dispose();
+        lock (r_lock)
+        {
+            // A Start after Stop has already begun the next run; its flag stays set.
+            if (_cts == null || _cts == cts) _isRuning = false;
+        }
         cts = null;
-        _isRuning = false;
     }
 
     /// <summary>
@@ -220,8 +225,10 @@ public class FrameTimer : IFrameTimer
             cts = _cts = new CancellationTokenSource();
         }
         // A background thread does not keep the process alive, and the highest priority reduces
-        // timing jitter.
-        var thread = new Thread(() => FrameLoop(cts)) { IsBackground = true, Priority = ThreadPriority.Highest };
+        // timing jitter. It first waits for the previous run's loop to end, so two loops never
+        // share the stopwatch and counters.
+        var previous = _thread;
+        var thread = _thread = new Thread(() => { previous?.Join(); FrameLoop(cts); }) { IsBackground = true, Priority = ThreadPriority.Highest };
         thread.Start();
     }
 

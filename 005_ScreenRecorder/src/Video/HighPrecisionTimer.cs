@@ -55,7 +55,8 @@ public class HighPrecisionTimer : IDisposable
         _timerId = timeSetEvent(millisecondsTimeout, 1, r_handler, IntPtr.Zero, TIME_ONESHOT);
 
         // 阻塞当前线程，直到定时器触发
-        _timerEvent.WaitOne();
+        // A delay the timer refuses gives id 0 and no callback, so there is nothing to wait for.
+        if (_timerId != 0) _timerEvent.WaitOne();
     }
 
     /// <summary>

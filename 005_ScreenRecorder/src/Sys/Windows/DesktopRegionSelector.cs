@@ -220,12 +220,12 @@ namespace ScreenRecorder.Sys.Windows
                 var rect = new Rectangle(startRect.X + offsetX, startRect.Y + offsetY, startRect.Width, startRect.Height);
 
                 // Clamping keeps the size fixed and only shifts the position, so a moved selection
-                // slides along the edge instead of shrinking. The left and top limit is 0 while
-                // the right and bottom limits come from _bounds.
-                if (rect.X < 0) rect.X = 0;
+                // slides along the edge instead of shrinking. All limits come from _bounds, whose
+                // origin is negative when a monitor lies left of or above the primary one.
+                if (rect.X < _bounds.X) rect.X = _bounds.X;
                 if (rect.Right > _bounds.Right) rect.X = _bounds.Right - rect.Width;
 
-                if (rect.Y < 0) rect.Y = 0;
+                if (rect.Y < _bounds.Y) rect.Y = _bounds.Y;
                 if (rect.Bottom > _bounds.Bottom) rect.Y = _bounds.Bottom - rect.Height;
 
                 _curSelectRectangle = rect;
@@ -281,13 +281,14 @@ namespace ScreenRecorder.Sys.Windows
                         return;
                 }
 
-                // Position is clamped before the minimum size is applied, so enforcing the minimum
-                // can push a rectangle on the right or bottom edge past _bounds.
-                if (rect.X < 0) rect.X = 0;
-                if (rect.Right > _bounds.Right) rect.X = _bounds.Right - rect.Width;
+                // An edge dragged past _bounds stops at it and the opposite edge stays put. This
+                // comes before the minimum size is applied, so enforcing the minimum can push a
+                // rectangle on the right or bottom edge past _bounds.
+                if (rect.X < _bounds.X) { rect.Width -= _bounds.X - rect.X; rect.X = _bounds.X; }
+                if (rect.Right > _bounds.Right) rect.Width = _bounds.Right - rect.X;
 
-                if (rect.Y < 0) rect.Y = 0;
-                if (rect.Bottom > _bounds.Bottom) rect.Y = _bounds.Bottom - rect.Height;
+                if (rect.Y < _bounds.Y) { rect.Height -= _bounds.Y - rect.Y; rect.Y = _bounds.Y; }
+                if (rect.Bottom > _bounds.Bottom) rect.Height = _bounds.Bottom - rect.Y;
 
                 // Dragging an edge past the opposite edge would make the size negative; raising it
                 // to the minimum keeps the rectangle valid.
