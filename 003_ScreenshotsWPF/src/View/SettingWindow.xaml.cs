@@ -111,7 +111,8 @@ namespace Screenshots.WPF.View
                 || e.Key == System.Windows.Input.Key.RightCtrl 
                 || e.Key == System.Windows.Input.Key.LeftShift 
                 || e.Key == System.Windows.Input.Key.RightShift) return;
-            // Keys are captured only after the hotkey border is clicked; otherwise they go to normal handling.
+            // Keys are captured only after the hotkey border is clicked; otherwise they go to
+            // normal handling.
             if ((IsHotKeyChanged as bool?) == true)
             {
                 if (e.Key == System.Windows.Input.Key.Escape)
