@@ -24,19 +24,19 @@ namespace Screenshots.Config
         /// </summary>
         public static bool IsFirstRun()
         {
-            bool isFirstRun;
+            bool launchedBefore;
             // A missing value or one that does not parse as a bool leaves this false, so it counts
-            // as a first run; the local really holds "launched before".
-            bool.TryParse(UserConfigureHelper.GetRegistryKeyValue(InstallRegPath, "first_lanuch")?.ToString(), out isFirstRun);
+            // as a first run.
+            bool.TryParse(UserConfigureHelper.GetRegistryKeyValue(InstallRegPath, "first_lanuch")?.ToString(), out launchedBefore);
             //修改第一次运行标记
-            if (!isFirstRun)
+            if (!launchedBefore)
             {
                 // Writing the flag here means a second call returns false, so read the result once
                 // per launch.
                 UserConfigureHelper.SetRegistryKey(InstallRegPath, "first_lanuch", true);
             }
 
-            return !isFirstRun;
+            return !launchedBefore;
         }
     }
     class UserConfig
