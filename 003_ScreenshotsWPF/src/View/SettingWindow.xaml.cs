@@ -160,13 +160,13 @@ namespace Screenshots.WPF.View
             hotkeyParameter.Vk = (Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.SystemKey); //获取按键的虚拟键值
             // SystemKey is None when Alt is not held, giving virtual key 0; the key then comes
             // from Key instead.
-            if ((int)hotkeyParameter.Vk == 0)
+            if (hotkeyParameter.Vk == Keys.None)
             {
                 //五是虚拟键，无法获取，需要重新获取
                 hotkeyParameter.Vk = (Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key);
             }
             //确保不是无效键盘输入，组合键的时候会遇到这个问题
-            if ((int)hotkeyParameter.Vk != 0)
+            if (hotkeyParameter.Vk != Keys.None)
             {
                 HotkeyString = hotkeyParameter.ToString();
                 var result = HotKeyHandler.Instance.Regist(MainWindow.Instance, (int)e.KeyboardDevice.Modifiers, hotkeyParameter.Vk, MainWindow.Instance.Screenshot);
@@ -197,12 +197,12 @@ namespace Screenshots.WPF.View
             // part changes.
             foreach (var item in items)
             {
-                var reg = new Regex("(?<namespace>[Pp]ack:\\/\\/[Aa]pplication:,,,\\/.+;[Cc]omponent\\/(.*\\/)?Languages\\/Language\\.)(?<regioncode>\\S*-?\\S+)\\.xaml").Match(item.Source?.OriginalString ?? "");
+                var match = new Regex("(?<namespace>[Pp]ack:\\/\\/[Aa]pplication:,,,\\/.+;[Cc]omponent\\/(.*\\/)?Languages\\/Language\\.)(?<regioncode>\\S*-?\\S+)\\.xaml").Match(item.Source?.OriginalString ?? "");
                 // A dictionary already on the requested region keeps its source, so it is not
                 // reloaded.
-                if (reg.Groups["regioncode"].Success && !reg.Groups["regioncode"].Value.Equals(region))
+                if (match.Groups["regioncode"].Success && !match.Groups["regioncode"].Value.Equals(region))
                 {
-                    item.Source = new Uri($"{reg.Groups["namespace"]}{region}.xaml");
+                    item.Source = new Uri($"{match.Groups["namespace"]}{region}.xaml");
                 }
             }
         }
