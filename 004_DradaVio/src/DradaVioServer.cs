@@ -17,9 +17,9 @@ namespace DradaVio
         {
             // Each launch builds a new factory; every other report method here assumes this has
             // already run, since factory starts null.
-            factory = new DradaVio.Utils.BelviLixParamFactory(appName, appVersion, channelName.ToString(), firstInstall, lastUpdate, isVip, dbFolderName);
-            var LaunchMsg = factory.GetModelByLaunchEvent();
-            PostClient.Instance.Post(LaunchMsg, dbFolderName);
+            factory = new DradaVio.Utils.BelviLixParamFactory(appName, appVersion, channelName, firstInstall, lastUpdate, isVip, dbFolderName);
+            var launchMsg = factory.GetModelByLaunchEvent();
+            PostClient.Instance.Post(launchMsg, dbFolderName);
         }
 
         public void ReportOldRecords()

@@ -6,14 +6,14 @@ using System.Windows;
 namespace DradaVio
 {
     /// <summary>
-    /// MainWindow.xaml 的交互逻辑
+    /// OutPutWindow.xaml 的交互逻辑
     /// </summary>
     public partial class OutPutWindow : Window
     {
         public OutPutWindow()
         {
             InitializeComponent();
-            this.Loaded += MainWindow_Loaded;
+            this.Loaded += OutPutWindow_Loaded;
         }
 
         public static bool IsInitial;
@@ -54,7 +54,7 @@ namespace DradaVio
             }
         }
 
-        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        private void OutPutWindow_Loaded(object sender, RoutedEventArgs e)
         {
             this.lb.ItemsSource = debugInfo;
         }

@@ -54,7 +54,7 @@ namespace DradaVio.Utils
         {
             if (GetNetworkTime(out var realTime))
             {
-                diff = (DateTime)realTime - DateTime.UtcNow;
+                diff = realTime - DateTime.UtcNow;
                 if (OutPutWindow.IsDebugModel)
                     OutPutWindow.AddDebugInfo($"成功获取网络时间，时间误差 {diff.TotalSeconds} 秒");
             }
