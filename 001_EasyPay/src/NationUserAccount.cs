@@ -102,13 +102,13 @@ namespace EasyPay
                     , new KeyValuePair<string, string>("code", userID)));
             restRequest.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
 
-            WechatLoginJsonModel lantanexWrapWechatLoginModel = restClient.Get<WechatLoginJsonModel>(restRequest).Data;
+            WechatLoginJsonModel wechatLoginModel = restClient.Get<WechatLoginJsonModel>(restRequest).Data;
 
-            if (string.IsNullOrEmpty(lantanexWrapWechatLoginModel?.openid))
+            if (string.IsNullOrEmpty(wechatLoginModel?.openid))
             {
                 return false;
             }
-            UserKey = lantanexWrapWechatLoginModel.openid;
+            UserKey = wechatLoginModel.openid;
 
             return true;
         }
