@@ -97,11 +97,11 @@ public static class ScreenRecord
         Directory.CreateDirectory(outputDirectory);
         // The region is needed only for its bounds, so it is released right after reading them.
         // The capture size is fixed at creation time.
-        var ssbRegion = regionProvider.GetRegion();
-        var ssbBounds = ssbRegion.GetBounds();
-        ssbRegion.TryDispose();
-        provider.Width = ssbBounds.Size.Width;
-        provider.Height = ssbBounds.Size.Height;
+        var region = regionProvider.GetRegion();
+        var bounds = region.GetBounds();
+        region.TryDispose();
+        provider.Width = bounds.Size.Width;
+        provider.Height = bounds.Size.Height;
         provider.OutputWidth = settings.VideoWidth;
         provider.OutputHeight = settings.VideoHeight;
         // Capture and timers run at no less than 24 fps, while OutputFrameRate keeps the requested
