@@ -265,8 +265,7 @@ namespace ScreenRecorder
 
         public void UpdateAudioDevices()
         {
-            // ReSharper disable once InconsistentNaming
-            var _ = SelectedAudioDevices.ToArray();
+            var previousSelection = SelectedAudioDevices.ToArray();
             // The selection is copied to an array before clearing; the lazy query would be empty
             // once the list is cleared.
             AudioDevices.SafeClear();
@@ -280,11 +279,11 @@ namespace ScreenRecorder
             }
             catch { }
            
-            if (_.Length != 0)
+            if (previousSelection.Length != 0)
             {
                 // Earlier choices are restored by device ID, so devices that no longer appear are
                 // dropped.
-                var ids = _.Select(p => p.ID);
+                var ids = previousSelection.Select(p => p.ID);
                 foreach (var item in AudioDevices.Where(p => ids.Contains(p.Data.ID)))
                 {
                     item.IsSelected = true;
@@ -293,7 +292,7 @@ namespace ScreenRecorder
 
             // With no earlier choice, every output (render) device is selected and no microphone
             // is.
-            if (_.Length == 0)
+            if (previousSelection.Length == 0)
             {
                 foreach (var item in AudioDevices.Where(p => p.Data.AudioDeviceType == AudioDeviceType.Render))
                 {
