@@ -69,11 +69,11 @@ namespace ScreenRecorder
         {
             try
             {
-                foreach (var device in VideoCodecCollection)
+                foreach (var codecItem in VideoCodecCollection)
                 {
                     // Each codec is probed one after another; a throw stops the loop and leaves
                     // later codecs with their old enabled state.
-                    device.IsEnabled = await ScreenRecord.VideoEncodecSupported(device.Data);
+                    codecItem.IsEnabled = await ScreenRecord.VideoEncodecSupported(codecItem.Data);
                 }
 
                 // A codec that is still enabled stays chosen; otherwise the enabled codec with the
