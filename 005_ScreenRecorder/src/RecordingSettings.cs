@@ -188,7 +188,7 @@ namespace ScreenRecorder
         public ImageApiType ImageApiType
         {
             // When nothing is enabled this yields the enum's default value instead of null.
-            get => (ImageApiType)(SelectedImageApiTypeItem?.Data.Value ?? default);
+            get => SelectedImageApiTypeItem?.Data.Value ?? default;
             set => SelectedImageApiTypeItem = ImageApiTypeCollection.FirstOrDefault(p => p.Data.Value == value);
         }
 
