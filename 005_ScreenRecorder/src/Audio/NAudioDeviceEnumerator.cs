@@ -174,10 +174,10 @@ namespace ScreenRecorder.Audio
                     instances = s_r_instances.ToArray();
                 }
 
-                foreach (var s in instances)
+                foreach (var instance in instances)
                 {
                     // A new device is always reported as Active.
-                    s.OnAudioDeviceStateChanged(pwstrDeviceId, AudioDeviceState.Active);
+                    instance.OnAudioDeviceStateChanged(pwstrDeviceId, AudioDeviceState.Active);
                 }
             }
 
@@ -189,10 +189,10 @@ namespace ScreenRecorder.Audio
                     instances = s_r_instances.ToArray();
                 }
 
-                foreach (var s in instances)
+                foreach (var instance in instances)
                 {
                     // A removed device is reported as Unplugged.
-                    s.OnAudioDeviceStateChanged(deviceId, AudioDeviceState.Unplugged);
+                    instance.OnAudioDeviceStateChanged(deviceId, AudioDeviceState.Unplugged);
                 }
             }
 
@@ -204,9 +204,9 @@ namespace ScreenRecorder.Audio
                     instances = s_r_instances.ToArray();
                 }
 
-                foreach (var s in instances)
+                foreach (var instance in instances)
                 {
-                    s.OnAudioDeviceStateChanged(deviceId, (AudioDeviceState)newState);
+                    instance.OnAudioDeviceStateChanged(deviceId, (AudioDeviceState)newState);
                 }
             }
 
