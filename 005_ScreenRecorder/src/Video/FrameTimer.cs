@@ -129,7 +129,7 @@ public class FrameTimer : IFrameTimer
         r_frameCounter.Clear();
         try
         {
-            using var _waitTimer = new HighPrecisionTimer();
+            using var waitTimer = new HighPrecisionTimer();
             var tick0 = r_sw.Elapsed;
             while (!cts.IsCancellationRequested)
             {
@@ -163,13 +163,13 @@ public class FrameTimer : IFrameTimer
                 var sleepTime = (nextFrameTime - currentTime);
 
                 // 自动平衡策略 阈值 2ms
-                var st = (int)sleepTime.TotalMilliseconds;
+                var sleepMilliseconds = (int)sleepTime.TotalMilliseconds;
                 // 3. 计算剩余等待时间
-                if (st > 2)
+                if (sleepMilliseconds > 2)
                 {
                     // Waits of 2 ms or less go to no timer at all. A negative value means the loop
                     // is behind, and it moves on at once.
-                    _waitTimer.Wait(st);
+                    waitTimer.Wait(sleepMilliseconds);
                 }
                 // 过载时不再等待，直接进入下一次采集，直到帧率达到所设定的帧率
                 // 仅当最近一秒内的帧数超过设定帧率（阈值 1 帧）时，才自旋等待
