@@ -120,15 +120,15 @@ namespace ScreenRecorder.FFmpeg {
 				// Progress is read only from lines starting with "frame="; e.g. "time=00:01:02.50"
 				// gives 1 min 2.5 s.
 				if (line.StartsWith("frame=")) {
-					var match = r_timeRegex.Match(line);
-					if (match.Success) {
-						Time = TimeSpan.Parse(match.Groups[1].Value);
+					var timeMatch = r_timeRegex.Match(line);
+					if (timeMatch.Success) {
+						Time = TimeSpan.Parse(timeMatch.Groups[1].Value);
 					}
 				}
 
-				var match2 = r_durationRegex.Match(line);
-				if (match2.Success) {
-					Duration = TimeSpan.Parse(match2.Groups[1].Value);
+				var durationMatch = r_durationRegex.Match(line);
+				if (durationMatch.Success) {
+					Duration = TimeSpan.Parse(durationMatch.Groups[1].Value);
 				}
 			}
 
