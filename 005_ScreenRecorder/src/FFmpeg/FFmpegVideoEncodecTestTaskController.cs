@@ -11,7 +11,7 @@ namespace ScreenRecorder.FFmpeg {
 
 		private string _videoEncodec;
 		private bool _supported;
-		private bool _flags;
+		private bool _encoderSeen;
 
 		public FFmpegVideoEncodecTestTaskController(FFmpegSettings settings) : base(settings) {
 		}
@@ -28,10 +28,10 @@ namespace ScreenRecorder.FFmpeg {
 			// The encoder name must appear after the start of a line. Support also needs a
 			// progress time above zero.
 			if (line.IndexOf(_videoEncodec, StringComparison.OrdinalIgnoreCase) > 0) {
-				_flags = true;
+				_encoderSeen = true;
 			}
 
-			if (_flags && Time > TimeSpan.Zero) {
+			if (_encoderSeen && Time > TimeSpan.Zero) {
 				_supported = true;
 			}
 		}
@@ -39,7 +39,7 @@ namespace ScreenRecorder.FFmpeg {
 		public async Task<bool> Test(string videoEncodec, string ext) {
 			_videoEncodec = videoEncodec;
 			_supported = false;
-			_flags = false;
+			_encoderSeen = false;
 
 			// The extension selects the container; e.g. ".mp4" writes test.mp4 in the temp folder,
 			// which -y overwrites and which is deleted afterwards.
