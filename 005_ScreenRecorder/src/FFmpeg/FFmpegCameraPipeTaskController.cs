@@ -33,8 +33,8 @@ namespace ScreenRecorder.FFmpeg {
 				var matchs = r_sizeRegex.Matches(line);
 				foreach (Group item in matchs) {
 					var values = item.Value.Split(Convert.ToChar("x"));
-					var weight = int.Parse(values[0]);
-					if (weight == 0) {
+					var width = int.Parse(values[0]);
+					if (width == 0) {
 						continue;
 					}
 					var height = int.Parse(values[1]);
@@ -42,7 +42,7 @@ namespace ScreenRecorder.FFmpeg {
 						continue;
 					}
 
-					Size = new Size(weight, height);
+					Size = new Size(width, height);
 				}
 			}
 		}
