@@ -32,7 +32,7 @@ namespace ScreenRecorder.FFmpeg {
 			if (line.IndexOf("Stream #0:0: Video: rawvideo", StringComparison.OrdinalIgnoreCase) >= 0) {
 				var matchs = r_sizeRegex.Matches(line);
 				foreach (Group item in matchs) {
-					var values = item.Value.Split(Convert.ToChar("x"));
+					var values = item.Value.Split('x');
 					var width = int.Parse(values[0]);
 					if (width == 0) {
 						continue;
