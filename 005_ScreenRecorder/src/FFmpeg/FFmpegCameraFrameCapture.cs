@@ -84,9 +84,9 @@ namespace ScreenRecorder.FFmpeg {
 		}
 		private static Bitmap CreateBitmapFromRgb32Bytes(byte[] rgb32Bytes, int width, int height) {
 			var bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-			var bs = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
-			Marshal.Copy(rgb32Bytes, 0, bs.Scan0, rgb32Bytes.Length);
-			bitmap.UnlockBits(bs);
+			var bitmapData = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+			Marshal.Copy(rgb32Bytes, 0, bitmapData.Scan0, rgb32Bytes.Length);
+			bitmap.UnlockBits(bitmapData);
 			return bitmap;
 		}
 
