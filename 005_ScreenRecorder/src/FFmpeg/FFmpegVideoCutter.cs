@@ -114,17 +114,17 @@ namespace ScreenRecorder.FFmpeg {
 			var input = argsBuild.AddInputFile(inputPath);
 
 			var trimList = new System.Collections.Generic.List<string>();
-			var trim2List = new System.Collections.Generic.List<string>();
+			var concatInputList = new System.Collections.Generic.List<string>();
 			for (int i = 0; i < clips.Length; i++) {
 				// Each clip becomes a trimmed video and audio stream restarted at time zero,
 				// labelled v{i} and a{i}. Invariant formatting writes 1.5 s as "start=1.5".
 				trimList.Add(FormattableString.Invariant($@"[0:v]trim=start={clips[i].Start.TotalSeconds}:end={clips[i].End.TotalSeconds},setpts=PTS-STARTPTS[v{i}]"));
 				trimList.Add(FormattableString.Invariant($@"[0:a]atrim=start={clips[i].Start.TotalSeconds}:end={clips[i].End.TotalSeconds},asetpts=PTS-STARTPTS[a{i}]"));
-				trim2List.Add($@"[v{i}][a{i}]");
+				concatInputList.Add($@"[v{i}][a{i}]");
 			}
 			// For two clips the chain ends in "[v0][a0][v1][a1]concat=n=2:v=1:a=1[outv][outa]", so
 			// the input needs both a video and an audio stream.
-			var fc = $@"{string.Join(";", trimList)};{string.Join("", trim2List)}concat=n={clips.Length}:v=1:a=1[outv][outa]";
+			var fc = $@"{string.Join(";", trimList)};{string.Join("", concatInputList)}concat=n={clips.Length}:v=1:a=1[outv][outa]";
 			input.AddArg("filter_complex", fc);
 
 			var output = argsBuild.AddOutputFile(outPath);
