@@ -157,7 +157,7 @@ namespace ScreenRecorder.Imaging
             OutputDuplicateFrameInformation duplicateFrameInformation;
             // A zero timeout returns at once when the desktop has not changed, so a still screen
             // never blocks capture.
-            var optionalV = dxSession.DuplicatedOutput.TryAcquireNextFrame(0, out duplicateFrameInformation, out screenResource);
+            var acquireResult = dxSession.DuplicatedOutput.TryAcquireNextFrame(0, out duplicateFrameInformation, out screenResource);
             if (screenResource == null)
             {
                 if (_lastFrameImage != null)
@@ -220,7 +220,7 @@ namespace ScreenRecorder.Imaging
             {
                 // Only a successfully acquired frame is released. The next frame cannot be
                 // acquired until this one is released.
-                if (optionalV.Success)
+                if (acquireResult.Success)
                 {
                     dxSession.DuplicatedOutput?.ReleaseFrame();
                 }
