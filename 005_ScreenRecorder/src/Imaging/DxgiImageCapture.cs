@@ -144,14 +144,14 @@ namespace ScreenRecorder.Imaging
         /// </summary>
         private bool CaptureOne(DxSession dxSession, Bitmap bitmap, Rectangle captureBounds)
         {
-            var captureRect = dxSession.Screen.Bounds;
-            var copyX = Math.Max(captureBounds.X, captureRect.X);
-            var copyY = Math.Max(captureBounds.Y, captureRect.Y);
+            var screenBounds = dxSession.Screen.Bounds;
+            var copyX = Math.Max(captureBounds.X, screenBounds.X);
+            var copyY = Math.Max(captureBounds.Y, screenBounds.Y);
             // srcRect is in screen coordinates and destRect in capture coordinates, and both have
             // the same size. Example: bounds (1800,100,400,300) on screen (1920,0,1920,1080) give
             // src (0,100,280,300) and dest (120,0,280,300).
-            var srcRect = new Rectangle(copyX - captureRect.X, copyY - captureRect.Y, Math.Min(captureBounds.Right, captureRect.Right) - copyX, Math.Min(captureBounds.Bottom, captureRect.Bottom) - copyY);
-            var destRect = new Rectangle(copyX - captureBounds.X, copyY - captureBounds.Y, Math.Min(captureBounds.Right, captureRect.Right) - copyX, Math.Min(captureBounds.Bottom, captureRect.Bottom) - copyY);
+            var srcRect = new Rectangle(copyX - screenBounds.X, copyY - screenBounds.Y, Math.Min(captureBounds.Right, screenBounds.Right) - copyX, Math.Min(captureBounds.Bottom, screenBounds.Bottom) - copyY);
+            var destRect = new Rectangle(copyX - captureBounds.X, copyY - captureBounds.Y, Math.Min(captureBounds.Right, screenBounds.Right) - copyX, Math.Min(captureBounds.Bottom, screenBounds.Bottom) - copyY);
 
             Resource screenResource = null;
             OutputDuplicateFrameInformation duplicateFrameInformation;
