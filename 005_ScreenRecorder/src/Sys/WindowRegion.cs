@@ -39,18 +39,18 @@ using System.Drawing;
 
         private void ClientPointToScreen()
         {
-            var p1 = new Point(_x, _y);
-            User32.ClientToScreen(_hwnd, ref p1);
+            var topLeft = new Point(_x, _y);
+            User32.ClientToScreen(_hwnd, ref topLeft);
             if(!LockSize)
             {
                 // The far corner is converted too so the size is measured in screen units.
-                var p2 = new Point(_x + _width, _y + _height);
-                User32.ClientToScreen(_hwnd, ref p2);
-                this._width = p2.X - p1.X;
-                this._height = p2.Y - p1.Y;
+                var bottomRight = new Point(_x + _width, _y + _height);
+                User32.ClientToScreen(_hwnd, ref bottomRight);
+                this._width = bottomRight.X - topLeft.X;
+                this._height = bottomRight.Y - topLeft.Y;
             }
-            this._x = p1.X;
-            this._y = p1.Y;
+            this._x = topLeft.X;
+            this._y = topLeft.Y;
         }
 
         public Rectangle GetBounds()
