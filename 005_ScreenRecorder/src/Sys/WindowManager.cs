@@ -66,9 +66,9 @@ namespace ScreenRecorder.Sys
                 windowInfo.ClientBounds = r_screenManager.ClientToScreenRectangle(hwnd, new Rectangle(clientRect.Left, clientRect.Top, clientRect.Right - clientRect.Left, clientRect.Bottom - clientRect.Top));
             }
             // 获得窗口的逻辑范围
-            if (User32.GetWindowRect(hwnd, out RECT myRect))
+            if (User32.GetWindowRect(hwnd, out RECT windowRect))
             {
-                windowInfo.Bounds = new Rectangle(myRect.Left, myRect.Top, myRect.Right - myRect.Left, myRect.Bottom - myRect.Top);
+                windowInfo.Bounds = new Rectangle(windowRect.Left, windowRect.Top, windowRect.Right - windowRect.Left, windowRect.Bottom - windowRect.Top);
             }
             // A minimized window counts as not visible even when its visible flag is set.
             windowInfo.IsVisible = User32.IsWindowVisible(hwnd) && !User32.IsIconic(hwnd);
