@@ -111,56 +111,56 @@ namespace ScreenRecorder.Sys.Windows
 
             var path = new System.Windows.Shapes.Path();
             path.Fill = MaskBrush;
-            var rect1 = e.CanvasRect;
+            var canvasRect = e.CanvasRect;
             // OldSelectedRect takes precedence over NewSelectedRect when it is set; every caller
             // in this class passes null, so the new rectangle is the one drawn.
-            var rect2 = e.OldSelectedRect == null ? e.NewSelectedRect.Value : e.OldSelectedRect.Value;
+            var selectedRect = e.OldSelectedRect == null ? e.NewSelectedRect.Value : e.OldSelectedRect.Value;
             var geometry = new CombinedGeometry();
             // Exclude punches the selection out of the full-canvas rectangle, so only the area
             // outside the selection is dimmed.
             geometry.GeometryCombineMode = GeometryCombineMode.Exclude;
-            geometry.Geometry1 = new RectangleGeometry(rect1);
-            geometry.Geometry2 = new RectangleGeometry(rect2);
+            geometry.Geometry1 = new RectangleGeometry(canvasRect);
+            geometry.Geometry2 = new RectangleGeometry(selectedRect);
             path.Data = geometry;
 
             var thickness = SelectedBoundsThickness;
             // Two dashed outlines with offset patterns ({0,4,4} red and {4,4,0} white) share one
             // rectangle, so their dashes alternate into a two-colour border that stays visible on
             // light or dark backgrounds.
-            var rect3 = new System.Windows.Shapes.Rectangle()
+            var outline1 = new System.Windows.Shapes.Rectangle()
             {
-                Width = rect2.Width,
-                Height = rect2.Height,
+                Width = selectedRect.Width,
+                Height = selectedRect.Height,
                 Stroke = Stroke1,
                 StrokeThickness = thickness,
                 StrokeDashArray = new DoubleCollection { 0, 4, 4 }
             };
-            var rect4 = new System.Windows.Shapes.Rectangle()
+            var outline2 = new System.Windows.Shapes.Rectangle()
             {
-                Width = rect2.Width,
-                Height = rect2.Height,
+                Width = selectedRect.Width,
+                Height = selectedRect.Height,
                 Stroke = Stroke2,
                 StrokeThickness = thickness,
                 StrokeDashArray = new DoubleCollection { 4, 4, 0 }
             };
 
-            Canvas.SetLeft(rect3, rect2.Left);
-            Canvas.SetTop(rect3, rect2.Top);
-            Canvas.SetLeft(rect4, rect2.Left);
-            Canvas.SetTop(rect4, rect2.Top);
+            Canvas.SetLeft(outline1, selectedRect.Left);
+            Canvas.SetTop(outline1, selectedRect.Top);
+            Canvas.SetLeft(outline2, selectedRect.Left);
+            Canvas.SetTop(outline2, selectedRect.Top);
 
             canvas.Children.Add(path);
-            canvas.Children.Add(rect3);
-            canvas.Children.Add(rect4);
+            canvas.Children.Add(outline1);
+            canvas.Children.Add(outline2);
 
             if (TipContent != null)
             {
                 var contentCtrl = new ContentControl();
-                contentCtrl.Width = rect2.Width;
-                contentCtrl.Height = rect2.Height;
+                contentCtrl.Width = selectedRect.Width;
+                contentCtrl.Height = selectedRect.Height;
                 contentCtrl.Content = TipContent;
-                Canvas.SetLeft(contentCtrl, rect2.Left);
-                Canvas.SetTop(contentCtrl, rect2.Top);
+                Canvas.SetLeft(contentCtrl, selectedRect.Left);
+                Canvas.SetTop(contentCtrl, selectedRect.Top);
 
                 canvas.Children.Add(contentCtrl);
             }
