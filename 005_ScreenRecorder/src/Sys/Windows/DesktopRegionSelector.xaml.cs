@@ -60,33 +60,33 @@ namespace ScreenRecorder.Sys.Windows
 
             if (e.NewSelectedRect == null) return;
 
-            var rect2 = e.OldSelectedRect == null ? e.NewSelectedRect.Value : e.OldSelectedRect.Value;
+            var selectedRect = e.OldSelectedRect == null ? e.NewSelectedRect.Value : e.OldSelectedRect.Value;
 
             var thickness = SelectedBoundsThickness;
-            var rect3 = new System.Windows.Shapes.Rectangle()
+            var outline1 = new System.Windows.Shapes.Rectangle()
             {
-                Width = rect2.Width,
-                Height = rect2.Height,
+                Width = selectedRect.Width,
+                Height = selectedRect.Height,
                 Stroke = Stroke1,
                 StrokeThickness = thickness,
                 StrokeDashArray = new DoubleCollection { 0, 4, 4 }
             };
-            var rect4 = new System.Windows.Shapes.Rectangle()
+            var outline2 = new System.Windows.Shapes.Rectangle()
             {
-                Width = rect2.Width,
-                Height = rect2.Height,
+                Width = selectedRect.Width,
+                Height = selectedRect.Height,
                 Stroke = Stroke2,
                 StrokeThickness = thickness,
                 StrokeDashArray = new DoubleCollection { 4, 4, 0 }
             };
 
-            Canvas.SetLeft(rect3, rect2.Left);
-            Canvas.SetTop(rect3, rect2.Top);
-            Canvas.SetLeft(rect4, rect2.Left);
-            Canvas.SetTop(rect4, rect2.Top);
+            Canvas.SetLeft(outline1, selectedRect.Left);
+            Canvas.SetTop(outline1, selectedRect.Top);
+            Canvas.SetLeft(outline2, selectedRect.Left);
+            Canvas.SetTop(outline2, selectedRect.Top);
 
-            canvas.Children.Add(rect3);
-            canvas.Children.Add(rect4);
+            canvas.Children.Add(outline1);
+            canvas.Children.Add(outline2);
         }
         void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
