@@ -319,35 +319,35 @@ namespace ScreenRecorder.Sys.Windows
                 // The grab zone is twice the stroke thickness on each side; for a stroke of 2, a
                 // point more than 4 px inside the border moves the selection and one within about
                 // 4 px outside it resizes.
-                var haveOffset = (int)SelectedBoundsThickness * 2;
+                var grabZone = (int)SelectedBoundsThickness * 2;
                 var thickness = (int)SelectedBoundsThickness;
 
-                var selectedMovetRect = selectedBounds;
+                var selectedMoveRect = selectedBounds;
                 // The inset is capped at the selection's size, so on a very small selection the
                 // move area shrinks to nothing rather than inverting.
-                var offsetX = (selectedMovetRect.Width > haveOffset ? haveOffset : selectedMovetRect.Width);
-                var offsetY = (selectedMovetRect.Height > haveOffset ? haveOffset : selectedMovetRect.Height);
+                var offsetX = (selectedMoveRect.Width > grabZone ? grabZone : selectedMoveRect.Width);
+                var offsetY = (selectedMoveRect.Height > grabZone ? grabZone : selectedMoveRect.Height);
 
-                selectedMovetRect.Offset(-thickness, -thickness);
-                selectedMovetRect.Inflate(-offsetX, -offsetY);
-                if (selectedMovetRect.Contains(p))
+                selectedMoveRect.Offset(-thickness, -thickness);
+                selectedMoveRect.Inflate(-offsetX, -offsetY);
+                if (selectedMoveRect.Contains(p))
                     return DesktopRegionMouseMoveType.MoveBounds;
 
                 var selectedResizeRect = selectedBounds;
                 selectedResizeRect.Offset(thickness, thickness);
-                selectedResizeRect.Inflate(haveOffset, haveOffset);
+                selectedResizeRect.Inflate(grabZone, grabZone);
                 if (selectedResizeRect.Contains(p))
                 {
                     // Corners are checked before the single edges, so a point beyond two sides
                     // picks the diagonal resize.
-                    if (p.X < selectedMovetRect.Left && p.Y < selectedMovetRect.Top) return DesktopRegionMouseMoveType.ResizeLeftTop;
-                    if (p.X > selectedMovetRect.Right && p.Y < selectedMovetRect.Top) return DesktopRegionMouseMoveType.ResizeRightTop;
-                    if (p.X > selectedMovetRect.Right && p.Y > selectedMovetRect.Bottom) return DesktopRegionMouseMoveType.ResizeRightBottom;
-                    if (p.X < selectedMovetRect.Left && p.Y > selectedMovetRect.Bottom) return DesktopRegionMouseMoveType.ResizeLeftBottom;
-                    if (p.X < selectedMovetRect.Left) return DesktopRegionMouseMoveType.ResizeLeft;
-                    if (p.X > selectedMovetRect.Right) return DesktopRegionMouseMoveType.ResizeRight;
-                    if (p.Y < selectedMovetRect.Top) return DesktopRegionMouseMoveType.ResizeTop;
-                    if (p.Y > selectedMovetRect.Bottom) return DesktopRegionMouseMoveType.ResizeBottom;
+                    if (p.X < selectedMoveRect.Left && p.Y < selectedMoveRect.Top) return DesktopRegionMouseMoveType.ResizeLeftTop;
+                    if (p.X > selectedMoveRect.Right && p.Y < selectedMoveRect.Top) return DesktopRegionMouseMoveType.ResizeRightTop;
+                    if (p.X > selectedMoveRect.Right && p.Y > selectedMoveRect.Bottom) return DesktopRegionMouseMoveType.ResizeRightBottom;
+                    if (p.X < selectedMoveRect.Left && p.Y > selectedMoveRect.Bottom) return DesktopRegionMouseMoveType.ResizeLeftBottom;
+                    if (p.X < selectedMoveRect.Left) return DesktopRegionMouseMoveType.ResizeLeft;
+                    if (p.X > selectedMoveRect.Right) return DesktopRegionMouseMoveType.ResizeRight;
+                    if (p.Y < selectedMoveRect.Top) return DesktopRegionMouseMoveType.ResizeTop;
+                    if (p.Y > selectedMoveRect.Bottom) return DesktopRegionMouseMoveType.ResizeBottom;
                 }
             }
 
