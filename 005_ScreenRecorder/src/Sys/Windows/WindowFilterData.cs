@@ -9,14 +9,14 @@ namespace ScreenRecorder.Sys.Windows
         {
             // Invisible windows and known desktop, shell and tray class names are rejected; the
             // name list is matched without regard to case.
-            var b = p.IsVisible && !s_r_ignoreClassNames.Contains(p.ClassName, StringComparer.OrdinalIgnoreCase);
-            if (b)
+            var keep = p.IsVisible && !s_r_ignoreClassNames.Contains(p.ClassName, StringComparer.OrdinalIgnoreCase);
+            if (keep)
             {
                 // These prefix and suffix checks are case-sensitive, unlike the name list above.
-                b = !p.ClassName.StartsWith("Shell_") && !p.ClassName.EndsWith("TrayWnd");
+                keep = !p.ClassName.StartsWith("Shell_") && !p.ClassName.EndsWith("TrayWnd");
             }
 
-            return b;
+            return keep;
         }
 
         static readonly string[] s_r_ignoreClassNames = { "Progman", "WorkerW", "Shell_TrayWnd", "Windows.UI.Core.CoreWindow" };
