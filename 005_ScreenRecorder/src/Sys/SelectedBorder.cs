@@ -34,7 +34,7 @@ namespace ScreenRecorder.Sys
             _win.TipContent = TipContent;
             _win.SetBounds(bounds, inflate);
             // Handles closes not started by this class, such as the window closing itself.
-            _win.Closed += new EventHandler((s, e) => { _win = null; });
+            _win.Closed += (s, e) => { _win = null; };
             _win.Show();
         }
 
