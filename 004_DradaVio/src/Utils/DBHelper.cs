@@ -143,7 +143,7 @@ namespace DradaVio.Utils
             CheckFolder(_dbFolder);
             lock (DBLocker)
             {
-                using (LiteDatabase db = new LiteDatabase(savePath + "/" + _dbFolder + "/MyData.db"))
+                using (LiteDatabase db = new LiteDatabase(savePath + @"\" + _dbFolder + @"\MyData.db"))
                 {
                     var collection = db.GetCollection<IncreaseNo>("IncreaseNo");
                     var model = collection.FindOne(v => v.Name == name);
